@@ -1,0 +1,86 @@
+using System;
+
+namespace Melralor.Common
+{
+    public class ContainerPathUtils
+    {
+        /// <summary>
+        /// Trailing slashes are dropped first, so "a\b\" gives "b"; a path with no separator gives
+        /// an empty string, not the path itself.
+        /// </summary>
+        public String GetNameFromFullPath(string fullPath)
+        {
+            char[] delimiters = { '/', '\\' };
+            fullPath = fullPath.TrimEnd(delimiters);
+            int nameIndex = fullPath.LastIndexOfAny(delimiters);
+            if (nameIndex == -1)
+            {
+                return String.Empty;
+            }
+            String name = fullPath.Substring(nameIndex + 1);
+            return name;
+        }
+
+        /// <summary>
+        /// Returns the part before the last separator with leftover separators trimmed:
+        /// "C:\pics\\2010\" gives "C:\pics"; no separator gives an empty string.
+        /// </summary>
+        public String GetContainerPathFromFullPath(string fullPath)
+        {
+            char[] delimiters = { '/', '\\' };
+            fullPath = fullPath.TrimEnd(delimiters);
+            int nameIndex = fullPath.LastIndexOfAny(delimiters);
+            if (nameIndex == -1)
+            {
+                return String.Empty;
+            }
+            String name = fullPath.Substring(0, nameIndex);
+            return name.TrimEnd(delimiters);
+        }
+
+        public String GetParentFullPath(string fullPath)
+        {
+            char[] delimiters = { '/', '\\' };
+            fullPath = fullPath.TrimEnd(delimiters);
+            int nameIndex = fullPath.LastIndexOfAny(delimiters);
+            if (nameIndex == -1)
+            {
+                return String.Empty;
+            }
+            String name = fullPath.Substring(0, nameIndex);
+            return name.TrimEnd(delimiters);
+        }
+
+        /// <summary>
+        /// Case-insensitive substring test after trimming spaces and slashes: true whenever the
+        /// source text appears anywhere in the destination, including when both are equal.
+        /// </summary>
+        public Boolean IsSecondCntSubContainerOfFirstCnt(String sourcePath, String destinationPath)
+        {
+            char[] delimiters = { ' ', '/', '\\' };
+            String sourceRoot = sourcePath.ToLower().Trim(delimiters);
+            String destination = destinationPath.ToLower().Trim(delimiters);
+            if (destination.IndexOf(sourceRoot) != -1)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Equal after lowercasing and trimming spaces and slashes, so "C:\A\" and "c:\a" match.
+        /// </summary>
+        public Boolean AreTheSameContainers(String sourcePath, String destinationPath)
+        {
+            char[] delimiters = { ' ', '/', '\\' };
+            String sourceRoot = sourcePath.ToLower().Trim(delimiters);
+            String destination = destinationPath.ToLower().Trim(delimiters);
+            if (destination.CompareTo(sourceRoot) == 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+    }
+}
