@@ -6,6 +6,7 @@ using System.IO;
 using System.Drawing.Drawing2D;
 using System.Threading;
 
+using Melralor.Public;
 using Melralor.Public.Common;
 using Melralor.Public.DataSource;
 using Melralor.Public.ContainerDomain;
@@ -26,8 +27,6 @@ using Facebook;
 
 using FacebookDataSource.Properties;
 using System.Windows.Media.Effects;
-using Melralor.Public.Common.i10n;
-using Melralor.Public.Common.PluginDefs;
 using RDSBase;
 
 

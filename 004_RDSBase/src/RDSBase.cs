@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using System.Threading;
 
 using Melralor.Public.Common;
-using Melralor.Public.DataModel;
 using Melralor.Public.DataSource;
 using Melralor.Public;
 
@@ -93,7 +92,7 @@ namespace RDSBase
         /// <summary>
         /// A value of 0 is accepted. Any other value must be between 100 and 5000.
         /// </summary>
-        protected virtual bool IsValid_UploadLongerDimResPx(out string errorMessage)
+        protected virtual bool IsValid_UploadLongerDimResPx(ref string errorMessage)
         {
             errorMessage = null;
 
@@ -117,7 +116,7 @@ namespace RDSBase
         /// <summary>
         /// Valid values run from 1 to 100 inclusive.
         /// </summary>
-        protected virtual bool IsValid_JpegCompressionLevel(out string errorMessage)
+        protected virtual bool IsValid_JpegCompressionLevel(ref string errorMessage)
         {
             errorMessage = null;
 

@@ -55,6 +55,7 @@ namespace PicasaDataSourceLib
         public string QueryUsedToGetImages { get; set; }
         public int QueryItems2Retrieve { get; set; }
         public bool IsRootContianer { get; set; }
+        public bool IsCommunitySearchModeContainer { get; set; }
         public string AlbumID{get;set;}
 
 

@@ -84,7 +84,10 @@ namespace Melralor.Diagnostics
 
         public static void WriteLine(string text)
         {
-            
+            lock (typeof(Debug))
+            {
+                sBuilder.AppendLine(text);
+            }
         }
 
         public static void Clear()
@@ -98,7 +101,10 @@ namespace Melralor.Diagnostics
 
         public static void WarnIfThreadBackground()
         {
-          
+            if (System.Threading.Thread.CurrentThread.IsBackground)
+            {
+                WriteLine("Warning: running on a background thread");
+            }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.ComponentModel;
-using Melralor.Public.Threading;
 
 namespace Melralor.Public.Common
 {
@@ -22,13 +21,13 @@ namespace Melralor.Public.Common
         }
 
         [NonSerialized]
-        ObservableCollectionFT<Error> errorList;
+        ObservableCollectionFT2<Error> errorList;
         /// <summary>
         /// Created lazily under a lock on this instance, with a second null check, so concurrent
         /// first reads share one list. It is not serialized, so it starts empty after
         /// deserialization.
         /// </summary>
-        public ObservableCollectionFT<Error> ErrorList
+        public ObservableCollectionFT2<Error> ErrorList
         {
             get 
             {
@@ -38,7 +37,7 @@ namespace Melralor.Public.Common
                     {
                         if (errorList == null)
                         {
-                            errorList = new ObservableCollectionFT<Error>();
+                            errorList = new ObservableCollectionFT2<Error>();
                         }
                     }
                 }
