@@ -292,6 +292,7 @@ namespace StandInServer
 
             MemoryStream body = new MemoryStream();
             await request.Body.CopyToAsync(body);
+            Func<XElement> entry = () => XElement.Parse(System.Text.Encoding.UTF8.GetString(body.ToArray()));
             lock (Store.Sync)
             {
                 if (request.Method == "GET" && s.Length == 4 && s[3] == "all")
@@ -303,11 +304,11 @@ namespace StandInServer
                 else if (request.Method == "POST" && ids.ContainsKey("albumid"))
                     answer = PhotoEntry(UploadPhoto(ids, request.Headers["Slug"], body.ToArray()), null);
                 else if (request.Method == "POST" && ids.ContainsKey("user"))
-                    answer = AlbumEntry(CreateAlbum(ids["user"], XElement.Parse(System.Text.Encoding.UTF8.GetString(body.ToArray()))));
+                    answer = AlbumEntry(CreateAlbum(ids["user"], entry()));
                 else if (request.Method == "PUT" && ids.ContainsKey("photoid"))
-                    answer = PhotoEntry(UpdatePhoto(ids["photoid"], XElement.Parse(System.Text.Encoding.UTF8.GetString(body.ToArray()))), null);
+                    answer = PhotoEntry(UpdatePhoto(ids["photoid"], entry()), null);
                 else if (request.Method == "PUT" && ids.ContainsKey("albumid"))
-                    answer = AlbumEntry(UpdateAlbum(ids["albumid"], XElement.Parse(System.Text.Encoding.UTF8.GetString(body.ToArray()))));
+                    answer = AlbumEntry(UpdateAlbum(ids["albumid"], entry()));
                 else if (request.Method == "DELETE" && ids.ContainsKey("photoid"))
                     answer = Delete(Store.PwaPhotos.First(p => p.Id == ids["photoid"]));
                 else if (request.Method == "DELETE" && ids.ContainsKey("albumid"))
