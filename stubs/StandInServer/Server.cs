@@ -8,7 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -17,6 +16,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace StandInServer
@@ -29,6 +29,11 @@ namespace StandInServer
         static readonly XNamespace Exif = "http://schemas.google.com/photos/exif/2007";
         static readonly XNamespace GeoRss = "http://www.georss.org/georss";
         static readonly XNamespace Gml = "http://www.opengis.net/gml";
+
+        /// <summary>
+        /// The real service's host for album and photo pages; they are never fetched.
+        /// </summary>
+        const string PicasaWeb = "http://picasaweb.google.com/";
 
         private readonly WebApplication app;
 
@@ -50,7 +55,7 @@ namespace StandInServer
             using (Server server = Start(port))
             {
                 Console.WriteLine("Stand-in server listening on " + server.BaseUrl);
-                Thread.Sleep(Timeout.Infinite);
+                server.app.WaitForShutdown();
             }
         }
 
@@ -456,7 +461,7 @@ namespace StandInServer
             return new XElement(Atom + "entry",
                 new XElement(Atom + "id", self), new XElement(Atom + "updated", Time(album.Updated)),
                 new XElement(Atom + "title", album.Title), new XElement(Atom + "summary", album.Summary),
-                Links(BaseUrl + album.User + "/" + album.Name, self),
+                Links(PicasaWeb + album.User + "/" + album.Name, self),
                 new XElement(Atom + "author", new XElement(Atom + "name", Store.PwaUsers[album.User])),
                 new XElement(GPhoto + "id", album.Id), new XElement(GPhoto + "name", album.Name), new XElement(GPhoto + "access", album.Access),
                 new XElement(GPhoto + "numphotos", Store.PwaPhotos.Count(p => p.AlbumId == album.Id)));
@@ -488,7 +493,7 @@ namespace StandInServer
             XElement entry = new XElement(Atom + "entry",
                 new XElement(Atom + "id", self), new XElement(Atom + "updated", Time(photo.Updated)),
                 new XElement(Atom + "title", photo.Title), new XElement(Atom + "summary", photo.Summary),
-                Links(BaseUrl + album.User + "/" + album.Name + "#" + photo.Id, self),
+                Links(PicasaWeb + album.User + "/" + album.Name + "#" + photo.Id, self),
                 new XElement(Atom + "author", new XElement(Atom + "name", photo.Author)),
                 new XElement(GPhoto + "id", photo.Id), new XElement(GPhoto + "albumid", album.Id),
                 new XElement(GPhoto + "width", photo.Width), new XElement(GPhoto + "height", photo.Height),

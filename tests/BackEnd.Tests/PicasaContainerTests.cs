@@ -74,5 +74,18 @@ namespace BackEnd.Tests
             Assert.Equal(server.BaseUrl + "picasa/img/6004/d/forest.png", forest.OriginalImageURL);
             Assert.Contains("GET /data/feed/api/all", server.RequestLog);
         }
+
+        [Fact]
+        public void PlaceSearchContainer_KeepsThePlaceWhenAskingForOriginals()
+        {
+            PhotoQuery query = new PhotoQuery(PicasaDataSourceLib.PicasaDataSource.COMMUNITY_SEARCH_BASE_URI) { ExtraParameters = "l=London", NumberToRetrieve = 1 };
+            query.ExtraParameters += "&imgmax=1440";
+            PicasaContainer results = new PicasaContainer("Community search results", String.Empty) { IsCommunitySearchModeContainer = true, QueryItems2Retrieve = 1, PhotoQuery = query };
+
+            CacheEntry city = results.GetFullOriginalImagesURL(new PicasaService("tests"), "6003", false);
+
+            Assert.Equal(server.BaseUrl + "picasa/img/6003/d/city.png", city.OriginalImageURL);
+            Assert.EndsWith("?max-results=1&l=London&imgmax=d", query.Uri.ToString());
+        }
     }
 }

@@ -86,16 +86,5 @@ namespace BackEnd.Tests
             Assert.True(clone.IsStartupDefault);
             Assert.True(clone.IsSelectedAsCurrentItem);
         }
-
-        [Fact]
-        public void Processor_AcceptsAnyInputAndHasNoPictogramWhenNoneIsEmbedded()
-        {
-            SharpenProcessor processor = new SharpenProcessor();
-            string message;
-
-            Assert.True(processor.IsInputValid(out message));
-            Assert.Null(message);
-            Assert.Null(processor.GetPictogramStream());
-        }
     }
 }

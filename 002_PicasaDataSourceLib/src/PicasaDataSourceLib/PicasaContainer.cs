@@ -122,9 +122,10 @@ namespace PicasaDataSourceLib
               fullOriginalImagesURLCache = new Dictionary<string,CacheEntry>();
 
             
-            // This writes into the cached query, so the parameter stays on it for every later use
-            // of PhotoQuery.
-            this.PhotoQuery.ExtraParameters = "imgmax=d";//add extra param to ask for the original image
+            // Keeps the query's own parameters (a place or box search) and asks for the original in
+            // place of the size the listing asked for; this writes into the cached query, so the
+            // parameters stay on it for every later use of PhotoQuery.
+            this.PhotoQuery.ExtraParameters = String.Join("&", (this.PhotoQuery.ExtraParameters ?? String.Empty).Split('&').Where(p => p.Length > 0 && !p.StartsWith("imgmax=")).Concat(new[] { "imgmax=d" }));
             // One query loads the whole feed and caches every entry, not only the requested one.
             // If the query fails, the exception leaves here, and a newly created cache stays
             // empty.

@@ -2088,8 +2088,7 @@ namespace PicasaDataSourceLib
             try
             {
 
-                // BooleanValue true is mapped to NO_FLASH and false to FLASH.
-                bridge.FlashMode = imageEntry.Exif.Flash.BooleanValue? FlashMode.NO_FLASH:FlashMode.FLASH;
+                bridge.FlashMode = imageEntry.Exif.Flash.BooleanValue? FlashMode.FLASH:FlashMode.NO_FLASH;
                 //Exif->Flash
 
             }
