@@ -55,6 +55,8 @@ namespace BackEnd.Tests
             Assert.Equal("http://host/user", paths.GetParentFullPath("http://host/user/album/"));
             Assert.True(paths.IsSecondCntSubContainerOfFirstCnt(@"C:\Pics", @"c:\pics\2010"));
             Assert.False(paths.IsSecondCntSubContainerOfFirstCnt(@"C:\pics\2010", @"C:\pics"));
+            Assert.False(paths.IsSecondCntSubContainerOfFirstCnt(@"C:\pics", @"C:\pictures\2010"));
+            Assert.False(paths.IsSecondCntSubContainerOfFirstCnt("2010", @"C:\pics\2010"));
             Assert.True(paths.AreTheSameContainers(@"C:\A\", @" c:\a/"));
             Assert.False(paths.AreTheSameContainers(@"C:\A", @"C:\AB"));
         }

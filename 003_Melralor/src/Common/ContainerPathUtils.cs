@@ -52,15 +52,15 @@ namespace Melralor.Common
         }
 
         /// <summary>
-        /// Case-insensitive substring test after trimming spaces and slashes: true whenever the
-        /// source text appears anywhere in the destination, including when both are equal.
+        /// Case-insensitive test after trimming spaces and slashes: true when the destination is the
+        /// source itself or lies below it, so "C:\pics" is not a parent of "C:\pictures".
         /// </summary>
         public Boolean IsSecondCntSubContainerOfFirstCnt(String sourcePath, String destinationPath)
         {
             char[] delimiters = { ' ', '/', '\\' };
             String sourceRoot = sourcePath.ToLower().Trim(delimiters);
             String destination = destinationPath.ToLower().Trim(delimiters);
-            if (destination.IndexOf(sourceRoot) != -1)
+            if (destination == sourceRoot || destination.StartsWith(sourceRoot + "\\") || destination.StartsWith(sourceRoot + "/"))
             {
                 return true;
             }

@@ -41,7 +41,7 @@ namespace Melralor.Public.Diagnostics
         /// </summary>
         public static bool IsImperonatingCurrently()
         {
-            System.Security.Principal.WindowsIdentity wi = System.Security.Principal.WindowsIdentity.GetCurrent();
+            using System.Security.Principal.WindowsIdentity wi = System.Security.Principal.WindowsIdentity.GetCurrent();
             string procUserName = Environment.UserDomainName + "\\" + Environment.UserName;
 
             if (procUserName != wi.Name)

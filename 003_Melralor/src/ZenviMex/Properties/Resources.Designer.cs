@@ -18,8 +18,8 @@ namespace ZenviMex.Properties {
         private static global::System.Globalization.CultureInfo _resourceCulture;
         
         static Resources() {
-            // Initialize the current culture for resources to the thread's current culture.
-            Culture = global::System.Globalization.CultureInfo.CurrentCulture;
+            // Initialize the current culture for resources to the thread's current UI culture.
+            Culture = global::System.Globalization.CultureInfo.CurrentUICulture;
         }
         
         public Resources() {
