@@ -40,6 +40,7 @@ namespace RDSBase
                 if (this.uploadLongerDimResPx != value)
                 {
                     this.uploadLongerDimResPx = value;
+                    this.OnPropertyChanged("UploadLongerDimResPx");
                 }
             }
         }
@@ -351,7 +352,8 @@ namespace RDSBase
         /// <summary>
         /// The buffer starts at 512 KiB and doubles whenever the next 8 KiB read might not fit, so
         /// Read never writes past the end. Reading stops once 10 MiB (10,485,760 bytes) is reached,
-        /// which can be exceeded by up to one chunk, or when the stream ends.
+        /// which can be exceeded by up to one chunk, or when the stream ends. A stream that still
+        /// has data at that point is too large and throws, so no cut-off file is cached or returned.
         /// </summary>
         private byte[] ReadUnknownNumberOfBytesFromNetworkStream(System.IO.Stream networkStream)
         {
@@ -372,6 +374,9 @@ namespace RDSBase
                 }
 
             } while (totalSize < 10 * kilo * kilo && operationSize > 0);
+
+            if (operationSize > 0 && networkStream.Read(responseData, totalSize, 1) > 0)
+                throw new InvalidDataException("The response is larger than 10 MiB.");
 
             // The array is trimmed so its length equals the number of bytes actually read.
             if (totalSize < responseData.Length)

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
 using RDSBase;
 using Xunit;
@@ -42,6 +46,25 @@ namespace BackEnd.Tests
             ManualResetEvent none;
             Assert.Null(cache.GetBinaryFromCache("b.jpg", out none));
             Assert.Null(none);
+        }
+
+        [Fact]
+        public void UnknownLengthDownload_PastTheLimitFailsInsteadOfReturningACutFile()
+        {
+            // No data source can be built here (WPF), and the reader keeps no state of its own:
+            // it is called with no instance.
+            MethodInfo reader = typeof(RemoteDataSourceBase).GetMethod("ReadUnknownNumberOfBytesFromNetworkStream", BindingFlags.NonPublic | BindingFlags.Instance);
+            DynamicMethod call = new DynamicMethod("Read", typeof(byte[]), new[] { typeof(Stream) }, typeof(RemoteDataSourceBase), true);
+            ILGenerator il = call.GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, reader);
+            il.Emit(OpCodes.Ret);
+            Func<Stream, byte[]> read = (Func<Stream, byte[]>)call.CreateDelegate(typeof(Func<Stream, byte[]>));
+            const int limit = 10 * 1024 * 1024;
+
+            Assert.Equal(limit, read(new MemoryStream(new byte[limit])).Length);
+            Assert.Throws<InvalidDataException>(() => read(new MemoryStream(new byte[limit + 1])));
         }
 
         [Fact]
