@@ -1074,8 +1074,8 @@ namespace FacebookDataSource
 
         /// <summary>
         /// Appends a number from 10 to 98 (Next excludes 99) before the last extension. "beach.jpg"
-        /// becomes "beach42.jpg"; a name without a dot gets the digits at the end. Replace affects
-        /// every occurrence of the stem in the name, and two calls can produce the same number.
+        /// becomes "beach42.jpg"; a name without a dot gets the digits at the end. Two calls can
+        /// produce the same number.
         /// </summary>
         private string GetNextRandName(string baseFileName)
         {
@@ -1087,7 +1087,7 @@ namespace FacebookDataSource
                 return baseFileName + rand;
 
             string dest2Check = baseFileName.Substring(0, DotPos);
-            return baseFileName.Replace(dest2Check, dest2Check + rand);
+            return dest2Check + rand + baseFileName.Substring(DotPos);
         }
 
         /// <summary>
@@ -1157,11 +1157,7 @@ namespace FacebookDataSource
             }
             #endregion
 
-            // The upload runs before the root check. For the root, AlbumID is not used and the
-            // photo is posted to /me/photos. The returned image is then dropped, and a message
-            // tells the user to paste into an album.
-            pastedImage = this.InsertNewImage(destinationContainer, binary2Paste, binarySize, destFname);
-
+            // Nothing is uploaded to the root: a message tells the user to paste into an album.
             if (FBContainer.IsRootContainer)
             {
                 pastedImage = null; //cannot insert files on root folder. Just ignore
@@ -1170,6 +1166,10 @@ namespace FacebookDataSource
             }
             else
             {
+                pastedImage = this.InsertNewImage(destinationContainer, binary2Paste, binarySize, destFname);
+                // A failed upload (no connection, no id back) is reported and not cached.
+                if (pastedImage == null)
+                    return DSWriteResultEnum.WRITE_RESULT_IMPOSSIBLE_TO_WRITE;
                 // Adds the new photo to the cache so a later paste in the same session sees the
                 // name and renames.
                 FBContainer.FileCache.Add(pastedImage); //a: to speedup operation, b:because the same dispName can be used while class is alive thus updating container like this
@@ -1291,7 +1291,7 @@ namespace FacebookDataSource
 
             MemoryStream memStream = this.GetNetworkBinaryStream(URL2Use, image.FileModifiedDate, null);
             buffer = memStream.GetBuffer(); //we'll use always the whole memory buffer. If the stream was limited to a number of bytes no problem too.
-            readBytesCount = (int)buffer.Length;
+            readBytesCount = (int)memStream.Length;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace FacebookDataSource.Properties {
             // class via a tool like ResGen or Visual Studio. To add or remove a member, edit
             // your .ResX file then rerun ResGen with the /str option, or rebuild your
             // VS project.
-            Culture = global::System.Globalization.CultureInfo.CurrentCulture;
+            Culture = global::System.Globalization.CultureInfo.CurrentUICulture;
         }
         
         public Resources() {
