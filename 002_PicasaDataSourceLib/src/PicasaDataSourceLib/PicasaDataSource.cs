@@ -713,7 +713,6 @@ namespace PicasaDataSourceLib
         {
             int imageFragmentIndex = imageURI.LastIndexOf('#');
             int imageLastSegmentIndex = imageURI.LastIndexOf('/');
-            int suffixIndex = imageURI.IndexOf('?');
             string newImgURI = String.Empty;
             if (imageFragmentIndex != -1)
                 newImgURI = imageURI.Substring(0, imageFragmentIndex);
@@ -721,6 +720,7 @@ namespace PicasaDataSourceLib
                 newImgURI = imageURI.Substring(0, imageLastSegmentIndex);
 
             //do we have a ?
+            int suffixIndex = newImgURI.IndexOf('?');
             if (suffixIndex != -1)
                 newImgURI = newImgURI.Substring(0, suffixIndex);
 
@@ -830,7 +830,7 @@ namespace PicasaDataSourceLib
         static char[] trimChars2 = new char[] { '/', ' ', '\t', '\n', '\r', '#' };
 
         private static Hashtable SuccesfullLogonCredsCache = new Hashtable();
-        private static Hashtable ContainerEntryCache = new Hashtable();
+        private static Hashtable ContainerEntryCache = Hashtable.Synchronized(new Hashtable());
 
 
         #region IDataSource members
@@ -930,9 +930,6 @@ namespace PicasaDataSourceLib
             PhotoAccessor photoAccessor=new PhotoAccessor(entry);
             photoAccessor.PhotoTitle=newFileName;
             
-            // Update is called twice and only the second result is kept for reflecting the changed
-            // entry.
-            entry.Update();
             PicasaEntry refreshedEntry = (PicasaEntry)entry.Update();
             this.ReflectChangedImageFromPicasa(picasaImg, refreshedEntry);
 
@@ -992,14 +989,14 @@ namespace PicasaDataSourceLib
                 return;
             string urlString = null;
             CacheEntry ce;
-            // An image that is not yet full-size has its original URL looked up on demand; ce is
-            // not checked for null here.
+            // An image that is not yet full-size has its original URL looked up on demand; one
+            // missing from the album feed keeps its listed URL.
             if(DownloadOriginalsByDefault)
             {
                 if (!image.IsFullSizeOriginal)
                 {
                     ce=picasaImg.PicasaOwningContainer.GetFullOriginalImagesURL(this.PicasaServiceToken, picasaImg.ImageID, false);
-                    urlString = ce.OriginalImageURL;
+                    urlString = ce != null ? ce.OriginalImageURL : picasaImg.FullImageURL;
                 }
                 else
                 {
@@ -1013,9 +1010,9 @@ namespace PicasaDataSourceLib
 
             MemoryStream ms = base.GetNetworkBinaryStream(urlString, image.FileModifiedDate,null);
             // GetBuffer returns the stream's whole internal array, which can be longer than the
-            // data written, so readBytesCount is the buffer length, not the stream length.
+            // data written, so readBytesCount is the stream length, not the buffer length.
             buffer = ms.GetBuffer();
-            readBytesCount = buffer.Length;
+            readBytesCount = (int)ms.Length;
         }
 
         public override DSWriteResultEnum PasteFile(Container destinationContainer, byte[] binary2Paste,int binarySize, string fileName, bool canOverwrite, bool canRenameNew, Image sourceImage, bool isCutMoveOperation, IDataSource srcFileIDataSource,out Image pastedImage,out Image overWrittenImageNonAutoReflect, out string message, out Guid? messageGuid)
@@ -1127,9 +1124,7 @@ namespace PicasaDataSourceLib
             else
             {
                 string baseFN = baseFileName.Substring(0, dotInd);
-                // Replace changes every occurrence of the base name, not just the first, so a name
-                // like "aa.aa" becomes "aa57.aa57".
-                return baseFileName.Replace(baseFN, baseFN + rand);
+                return baseFN + rand + baseFileName.Substring(dotInd);
             }
         }
 
@@ -1168,7 +1163,10 @@ namespace PicasaDataSourceLib
 
             Uri createdAlbumURI = new Uri(PicasaQuery.CreatePicasaUri(this.AlbumOwnerUserId));
 
-            PicasaEntry returnedEntry = this.PicasaServiceToken.Insert(createdAlbumURI, ae);
+            PicasaService service = this.PicasaServiceToken;
+            if (service == null) //sign-in cancelled
+                throw new UnauthorizedAccessException(global::PicasaDataSource.Properties.Resources.PicasaDataSource_NotAuthenticated);
+            PicasaEntry returnedEntry = service.Insert(createdAlbumURI, ae);
             AlbumAccessor albumAccessor = new AlbumAccessor(returnedEntry);
 
 
@@ -1180,9 +1178,7 @@ namespace PicasaDataSourceLib
                 AlbumID = albumAccessor.Id,
                 PicasaEntry = returnedEntry
             };
-            if (ContainerEntryCache.Contains(albumAccessor.Id))
-                ContainerEntryCache.Remove(albumAccessor.Id);
-            ContainerEntryCache.Add(albumAccessor.Id, returnedEntry);
+            ContainerEntryCache[albumAccessor.Id] = returnedEntry;
             
 
             return picasaContainer;
@@ -1323,11 +1319,8 @@ namespace PicasaDataSourceLib
                                 continue;
                         }
                         // The static cache holds one entry per album ID, so a stale entry is
-                        // removed before the fresh one is added; Hashtable.Add throws on a
-                        // duplicate key.
-                        if (ContainerEntryCache.Contains(albumAccessor.Id))
-                            ContainerEntryCache.Remove(albumAccessor.Id);
-                        ContainerEntryCache.Add(albumAccessor.Id, entry);
+                        // replaced by the fresh one in a single write of the synchronized table.
+                        ContainerEntryCache[albumAccessor.Id] = entry;
 
                         subContainers.Add(cnt);
                     }
@@ -1382,11 +1375,15 @@ namespace PicasaDataSourceLib
                     {
                         //guru meditation
                         picasaServiceToken = null;
-                        SimpleMessageBox msg = new SimpleMessageBox();
-                        msg.DataContext = global::PicasaDataSource.Properties.Resources.PicasaDataSource_AccountLocked + "\n" + global::PicasaDataSource.Properties.Resources.PicasaDataSource_UnlockAccount + ": " + "\n" + "https://www.google.com/accounts/DisplayUnlockCaptcha" + " \n\n" + global::PicasaDataSource.Properties.Resources.PicasaDataSource_ErrorDetails + cex.Message;
-                        // The message box is shown through the application dispatcher because this
-                        // method can run on a worker thread and WPF windows need the UI thread.
-                        Application.Current.Dispatcher.Invoke(new ThreadStart(() => { msg.ShowDialog(); }));
+                        // The message box is built and shown through the application dispatcher
+                        // because this method can run on a worker thread and WPF windows need the
+                        // UI thread.
+                        Application.Current.Dispatcher.Invoke(new ThreadStart(() =>
+                            {
+                                SimpleMessageBox msg = new SimpleMessageBox();
+                                msg.DataContext = global::PicasaDataSource.Properties.Resources.PicasaDataSource_AccountLocked + "\n" + global::PicasaDataSource.Properties.Resources.PicasaDataSource_UnlockAccount + ": " + "\n" + "https://www.google.com/accounts/DisplayUnlockCaptcha" + " \n\n" + global::PicasaDataSource.Properties.Resources.PicasaDataSource_ErrorDetails + cex.Message;
+                                msg.ShowDialog();
+                            }));
                         continue;
                     }
                     catch (InvalidCredentialsException icex)
@@ -1622,7 +1619,10 @@ namespace PicasaDataSourceLib
                     photoQuery.ExtraParameters += "&imgmax=" + DEFAULT_HORIZONTAL_RES.ToString();
                 
                 string debugFeedStringUri = photoQuery.Uri.ToString();
-                PicasaFeed feed = this.PicasaServiceToken.Query(photoQuery);
+                PicasaService service = this.PicasaServiceToken;
+                if (service == null) //sign-in cancelled: nothing to list
+                    return returnedImages;
+                PicasaFeed feed = service.Query(photoQuery);
 
                 foreach (PicasaEntry entry in feed.Entries)
                 {
@@ -1897,7 +1897,10 @@ namespace PicasaDataSourceLib
             PicasaService tempService = picreq.Service;
             // A separate service built from requestSettings performs the upload and borrows the
             // main service's credentials.
-            tempService.Credentials = this.PicasaServiceToken.Credentials;
+            PicasaService service = this.PicasaServiceToken;
+            if (service == null) //sign-in cancelled
+                throw new UnauthorizedAccessException(global::PicasaDataSource.Properties.Resources.PicasaDataSource_NotAuthenticated);
+            tempService.Credentials = service.Credentials;
 
             //the feed-bound post request is the recommended one
             PicasaEntry entry = (PicasaEntry)tempService.Insert(postUri, fileStream, contentType, fileName);
@@ -1961,7 +1964,10 @@ namespace PicasaDataSourceLib
             //the feed-bound post request is the recommended one
             //brute force it, so that to guarantee multipart upload doesn't fail
             PicasaService tempService = picreq.Service;
-            tempService.Credentials = this.PicasaServiceToken.Credentials;
+            PicasaService service = this.PicasaServiceToken;
+            if (service == null) //sign-in cancelled
+                throw new UnauthorizedAccessException(global::PicasaDataSource.Properties.Resources.PicasaDataSource_NotAuthenticated);
+            tempService.Credentials = service.Credentials;
             
             PicasaEntry entry = (PicasaEntry)tempService.Insert(postUri, fileStream, postContentType, fileName);
 
@@ -2198,7 +2204,8 @@ namespace PicasaDataSourceLib
             entry.Summary.Text = GetChangedValue(entry.Summary.Text, metadataEditVM.Comment, metadataEditVM.CommentEditMode,false);
             entry.Media.Keywords.Value=GetChangedValue(entry.Media.Keywords.Value,metadataEditVM.Keywords,metadataEditVM.KeywordsEditMode,true);
 
-            // If only one coordinate is given, the missing one is written as 0.
+            // If only one coordinate is given, the missing one is written as 0 for a photo with no
+            // place yet, and an existing place keeps it.
             if(!metadataEditVM.GeoLatitude.HasValue && !metadataEditVM.GeoLongitude.HasValue)
             { }
             else
@@ -2207,8 +2214,8 @@ namespace PicasaDataSourceLib
                     entry.Location=new GeoRssWhere(metadataEditVM.GeoLatitude??0d,metadataEditVM.GeoLongitude??0d);
                 else
                 {
-                    entry.Location.Latitude=metadataEditVM.GeoLatitude ?? 0d;
-                    entry.Location.Longitude=metadataEditVM.GeoLongitude ?? 0d;
+                    entry.Location.Latitude=metadataEditVM.GeoLatitude ?? entry.Location.Latitude;
+                    entry.Location.Longitude=metadataEditVM.GeoLongitude ?? entry.Location.Longitude;
                 }
             }
 

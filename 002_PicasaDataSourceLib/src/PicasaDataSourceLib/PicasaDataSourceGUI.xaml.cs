@@ -191,7 +191,7 @@ namespace PicasaDataSourceLib
             
             // Remembers that the user pressed on the combo box; SelectionChanged acts only after
             // this, so selection changes made while binding or loading leave SourceURI alone.
-            this.mouseDnSelValue = cb.SelectedValue.ToString();
+            this.mouseDnSelValue = Convert.ToString(cb.SelectedValue);
         }
 
         private void ComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)

@@ -19,7 +19,7 @@ namespace PicasaDataSource.Properties {
         private static global::System.Globalization.CultureInfo _resourceCulture;
         
         static Resources() {
-            Culture = global::System.Globalization.CultureInfo.CurrentCulture;
+            Culture = global::System.Globalization.CultureInfo.CurrentUICulture;
         }
 
         /// <summary>
