@@ -152,7 +152,7 @@ namespace FacebookDataSource
 
             foreach (Container cntGeneric in subContainers)
             {
-                if (this.AreSimilar(((FacebookContainer)cntGeneric).DisplayName, subContainerName))
+                if (this.AreSimilar(cntGeneric.DisplayName, subContainerName))
                     return cntGeneric;
             }
 
@@ -785,8 +785,7 @@ namespace FacebookDataSource
             string theFileName = fileId + fileExtension;
             bool isFileSupported = FileFormatManager.IsFileASupportedImage(theFileName);
 
-            var addImage = isFileSupported;
-            if (addImage)
+            if (isFileSupported)
             {
                 string absoluteURL = facebookContainer.AbsoluteLocation;
                 FacebookImage iImage2Add = new FacebookImage(theFileName, li, absoluteURL, cntLocation, fullImgURL, normalImage, fileId, albumId, facebookContainer);
@@ -826,7 +825,7 @@ namespace FacebookDataSource
             {
                 // Megapixels from the original size: 2048x1536 gives 3.145728, and the string is
                 // "2048x1536 [3.15 Mpx]". Non-Facebook images give an empty string.
-                decimal mPixelCalc = Convert.ToDecimal((decimal)imagF.OriginalImgWidth * (decimal)imagF.OriginalImgHeight) / 1000000.00m;
+                decimal mPixelCalc = (decimal)imagF.OriginalImgWidth * imagF.OriginalImgHeight / 1000000.00m;
                 string strDescrMPix = string.Format("{0:0.00} Mpx", mPixelCalc);
                 return string.Format("{0}x{1} [{2}]", imagF.OriginalImgWidth, imagF.OriginalImgHeight, strDescrMPix);
             }
@@ -1213,9 +1212,7 @@ namespace FacebookDataSource
             if (postId != null)
             {
                 var photoProps = fb.Get(postId);
-                Image fImage = GetSingleImageFromFacebook(photoProps as IDictionary<string, object>, fbContainer);
-
-                return fImage;
+                return GetSingleImageFromFacebook(photoProps as IDictionary<string, object>, fbContainer);
             }
             return null;
         }
@@ -1252,8 +1249,7 @@ namespace FacebookDataSource
             var dic = result as IDictionary<string, object>;
             if (dic != null)
             {
-                var id = dic["id"] as string;
-                return id;
+                return dic["id"] as string;
             }
 
             return null;
@@ -1418,8 +1414,7 @@ namespace FacebookDataSource
 
             try
             {
-                MemoryStream imgStream = this.GetNetworkBinaryStream(URL2Use, image.FileModifiedDate, iProgress);                
-                return imgStream;
+                return this.GetNetworkBinaryStream(URL2Use, image.FileModifiedDate, iProgress);
             }
             catch (Exception exc)
             {
@@ -1440,8 +1435,7 @@ namespace FacebookDataSource
 
             try
             {
-                MemoryStream imgStream = this.GetNetworkBinaryStream(fbImage.ThumbnailURL, fbImage.FileModifiedDate, null); //Get an allmost ensured valid URL image (Fackbook doesn't always compy with their own specs)
-                return imgStream;
+                return this.GetNetworkBinaryStream(fbImage.ThumbnailURL, fbImage.FileModifiedDate, null); //Get an allmost ensured valid URL image (Fackbook doesn't always compy with their own specs)
             }
             catch (Exception exc)
             {

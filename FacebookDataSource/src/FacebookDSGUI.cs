@@ -32,7 +32,6 @@ namespace FacebookDataSource {
             // edits land on this copy and not on the plugin passed in.
             FacebookDS facebookDS = new FacebookDS();
             facebookDS.InitializeFromKeyValueCollection(keyValues);
-            string uri = facebookDS.SourceURI;
 
             this.DataContext = facebookDS;
         }
@@ -40,8 +39,7 @@ namespace FacebookDataSource {
         public IPlugin GetDefinedPlugin() {
             // Null while the DataContext is not a FacebookDS, such as before
             // InitializeGUIFromPluginData runs.
-            FacebookDS dataSource = this.DataContext as FacebookDS;
-            return dataSource;
+            return this.DataContext as FacebookDS;
         }
 
         public System.Windows.Controls.Control GetDefinitionGUI() {

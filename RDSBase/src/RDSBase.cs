@@ -319,7 +319,7 @@ namespace RDSBase
                     operationSize = networkStream.Read(responseData, totalSize, neededSize);
                     totalSize += operationSize;
                     if(iProgress != null)
-                    iProgress.OperationProgressPerc = (double)totalSize / (double)requestedSize * 100;
+                    iProgress.OperationProgressPerc = (double)totalSize / requestedSize * 100;
 
                 } while (operationSize > 0 && totalSize < requestedSize);
 

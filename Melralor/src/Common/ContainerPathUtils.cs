@@ -17,8 +17,7 @@ namespace Melralor.Common
             {
                 return String.Empty;
             }
-            String name = fullPath.Substring(nameIndex + 1);
-            return name;
+            return fullPath.Substring(nameIndex + 1);
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace PicasaDataSourceLib
             IList<Container> cnts =this.GetSubContainers(cnt,false);
             foreach (Container subContainer in cnts)
             {
-                if (AreSimilar((subContainer as PicasaContainer).DisplayName, subContainerName))
+                if (AreSimilar(subContainer.DisplayName, subContainerName))
                     return subContainer;
             }
             return null;
@@ -954,11 +954,9 @@ namespace PicasaDataSourceLib
                 Decimal length = ce.OriginalImageBinLenght;
                 // Example: 4000x3000 px at 2,500,000 bytes gives "4000x3000 [12.00 Mpx], 2441 KB".
                 Decimal megaPixels = ((width * height) / 1000000);
-                string mPixString ="";
-                mPixString = String.Format("{0:0.00} Mpx", megaPixels);
+                string mPixString = String.Format("{0:0.00} Mpx", megaPixels);
 
-                string kBytes = "";
-                kBytes = String.Format("{0:0.} KB", length / 1024);
+                string kBytes = String.Format("{0:0.} KB", length / 1024);
                 return String.Format("{0}x{1} [{2}], {3}",width, height, mPixString,kBytes);
             }
             else
@@ -1618,7 +1616,6 @@ namespace PicasaDataSourceLib
                 else
                     photoQuery.ExtraParameters += "&imgmax=" + DEFAULT_HORIZONTAL_RES.ToString();
                 
-                string debugFeedStringUri = photoQuery.Uri.ToString();
                 PicasaService service = this.PicasaServiceToken;
                 if (service == null) //sign-in cancelled: nothing to list
                     return returnedImages;
@@ -1669,8 +1666,7 @@ namespace PicasaDataSourceLib
             char[] cc = inputString.ToCharArray();
             int len = asciiEncoder.GetBytes(cc, 0, cc.Length, bb, 0, true);
 
-            string retStr = Encoding.ASCII.GetString(bb, 0, len);
-            return retStr;
+            return Encoding.ASCII.GetString(bb, 0, len);
         }
 
         /// <summary>
@@ -1971,9 +1967,7 @@ namespace PicasaDataSourceLib
             
             PicasaEntry entry = (PicasaEntry)tempService.Insert(postUri, fileStream, postContentType, fileName);
 
-            Image insertedImg=this.GetSingleImageFromPicasa(entry, false, picasaContainer);
-
-            return insertedImg;
+            return this.GetSingleImageFromPicasa(entry, false, picasaContainer);
 
 
         }

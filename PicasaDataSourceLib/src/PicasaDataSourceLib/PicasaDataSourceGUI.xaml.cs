@@ -57,7 +57,6 @@ namespace PicasaDataSourceLib
 
             PicasaDataSource gds = new PicasaDataSource();
             gds.InitializeFromKeyValueCollection(dict);
-            string basePath = gds.SourceURI;
 
             this.DataContext = gds;
             this.InitGeoPanel(gds);

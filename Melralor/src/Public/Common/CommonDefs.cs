@@ -106,9 +106,7 @@ namespace Melralor.Public.Common
             // LocalApplicationData is per user and does not roam, so settings, caches and
             // databases stay on this machine.
             String commonAppDataFolderRoot = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-            String rootDir = commonAppDataFolderRoot + @"\" + MELRALOR_FOLDER_NAME;
-            
-            return rootDir;
+            return commonAppDataFolderRoot + @"\" + MELRALOR_FOLDER_NAME;
         }
         static String GetApplicationExecutableDir()
         {
