@@ -186,9 +186,9 @@ namespace RDSBase
                     {
                         if (this.webBinaryCache.ContainsKey(cacheKey))
                         {
-                            ManualResetEvent p2 = null;
-                            binary = this.webBinaryCache.GetBinaryFromCache(cacheKey, out p2);
-                            if (p2 == null)
+                            ManualResetEvent stillDownloading = null;
+                            binary = this.webBinaryCache.GetBinaryFromCache(cacheKey, out stillDownloading);
+                            if (stillDownloading == null)
                             {
                                 return binary;
                             }

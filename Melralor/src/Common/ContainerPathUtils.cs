@@ -33,8 +33,8 @@ namespace Melralor.Common
             {
                 return String.Empty;
             }
-            String name = fullPath.Substring(0, nameIndex);
-            return name.TrimEnd(delimiters);
+            String containerPath = fullPath.Substring(0, nameIndex);
+            return containerPath.TrimEnd(delimiters);
         }
 
         public String GetParentFullPath(string fullPath)
@@ -46,8 +46,8 @@ namespace Melralor.Common
             {
                 return String.Empty;
             }
-            String name = fullPath.Substring(0, nameIndex);
-            return name.TrimEnd(delimiters);
+            String parentPath = fullPath.Substring(0, nameIndex);
+            return parentPath.TrimEnd(delimiters);
         }
 
         /// <summary>

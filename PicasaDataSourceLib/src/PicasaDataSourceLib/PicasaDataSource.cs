@@ -1023,7 +1023,7 @@ namespace PicasaDataSourceLib
             {
                 throw new UnauthorizedAccessException(global::PicasaDataSource.Properties.Resources.PicasaDataSource_NotAuthenticated);
             }
-            bool canInsert = false;
+            bool fileExists = false;
             Image overWrittenImg = null;
             PicasaContainer picasaCnt = destinationContainer as PicasaContainer; //Haring picasa, we know destination container is the same one whose filec ache we use.
 
@@ -1033,21 +1033,20 @@ namespace PicasaDataSourceLib
                 picasaCnt.FileCache = fileCache;
             }
             overWrittenImg = picasaCnt.FileCache.Where<Image>((img) => img.FileName == fileName).FirstOrDefault();
-            // canInsert actually means "a file with this name already exists", which is what
-            // decides whether the GUI must be asked.
-            canInsert = overWrittenImg != null;
+            // Whether a file with this name already exists decides whether the GUI must be asked.
+            fileExists = overWrittenImg != null;
 
             pastedImage = null;
             string fileNameToUse = fileName;
             // A name clash with neither overwrite nor rename allowed is returned to the GUI for a
             // decision, and nothing is uploaded.
-            if (canInsert && !canOverwrite && !canRenameNew) //pasting will overwrite stuff, inform GUI to ask user for composite decision - warning, warning
+            if (fileExists && !canOverwrite && !canRenameNew) //pasting will overwrite stuff, inform GUI to ask user for composite decision - warning, warning
             {
                 return DSWriteResultEnum.GUINOTICE_DECISION_NEEDED;
             }
             else
             {
-                if(canInsert)
+                if(fileExists)
                 {
                     bool checkForExistence = false;
                     
@@ -1199,10 +1198,10 @@ namespace PicasaDataSourceLib
                 message = String.Format(global::PicasaDataSource.Properties.Resources.PicasaDataSource_ContainerNestingNotSupp, container2Paste.DisplayName);
             }
             
-                //check for chassis case
+                //check for an album of the same name
                 IList<Container> subcnts = this.GetSubContainers(RootContainer,false);
-                Container chassisEntry = subcnts.Where<Container>((cnt) => cnt.DisplayName == subcontainerDispName).FirstOrDefault();
-                if (chassisEntry==null)
+                Container existingContainer = subcnts.Where<Container>((cnt) => cnt.DisplayName == subcontainerDispName).FirstOrDefault();
+                if (existingContainer==null)
                 {
                     pastedContainer = this.CreateContainer(RootContainer, subcontainerDispName);
                     //no message, default = success
@@ -1216,7 +1215,7 @@ namespace PicasaDataSourceLib
                         return DSWriteResultEnum.GUINOTICE_DECISION_NEEDED;
                     else if (CanOverWrite)
                     {
-                        pastedContainer = chassisEntry;
+                        pastedContainer = existingContainer;
                         //no message, default = success
                         return DSWriteResultEnum.SUCCESS;
                     }
